@@ -1,13 +1,17 @@
 // The start: does the engine's part for the game's scripts (builds what the UI prefab holds, wakes it and
 // runs frames), then plays as the level scripts would and prints the HUD.
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
+HostingPage page = Application.page = new HostingPage(args.Length > 0 ? args[0] : "saves", "1", "Player");
+Console.WriteLine("save: " + Path.GetFullPath(page.SaveFile(page.id)) + (File.Exists(page.SaveFile(page.id)) ? ", started from it" : ", none yet: started new"));
 Scene.BuildUI();
 Scene.LayKeyLock(0, new Rect(300, 200, 100, 100));
 StatsManager stats = StatsManager.Instance;
 Engine.Frame(0.1f);
+Console.WriteLine("at start: crumbles " + stats.crumblesText.text + ", score " + stats.scoreText.text + ", level " + stats.CurrentLevelName());
 
 stats.crumbles += 30;
 stats.score += 100;
@@ -20,7 +24,9 @@ Input.buttonDown = 0;
 for (int frame = 0; frame < 20; frame++)
 	Engine.Frame(0.1f);
 
-Console.WriteLine("crumbles " + stats.crumblesText.text + ", score " + stats.scoreText.text + ", timer " + stats.timerText.text);
+Engine.Quit();
+
+Console.WriteLine("after playing: crumbles " + stats.crumblesText.text + ", score " + stats.scoreText.text + ", timer " + stats.timerText.text);
 Console.WriteLine("life icons shown: " + stats.lifeButtons.Count(life => life.gameObject.activeSelf) + " of 4, score particles playing: " + stats.ScoreParticles.isPlaying);
 Console.WriteLine("beep played: " + AudioSource.lastPlayed?.name + ", key lock 0 solved: " + stats.SolvedKeyLocksListContains(0) + ", key in hand: " + stats.currentKeyObject);
 

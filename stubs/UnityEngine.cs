@@ -67,6 +67,23 @@ namespace UnityEngine
 			return found;
 		}
 
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject gameObject in Engine.Live())
+			{
+				if (gameObject.name == name)
+					return gameObject;
+			}
+			return null;
+		}
+
+		/// <summary>Calls the named method on each behaviour of this object, as the hosting page does.</summary>
+		public void SendMessage(string methodName, object value)
+		{
+			foreach (Component component in Components())
+				Engine.Call(component, methodName, value);
+		}
+
 		public IEnumerable<Component> Components()
 		{
 			return components.ToArray();
@@ -138,6 +155,16 @@ namespace UnityEngine
 			Input.buttonDown = -1;
 		}
 
+		/// <summary>The player quits: each live behaviour hears it.</summary>
+		public static void Quit()
+		{
+			foreach (GameObject gameObject in Live())
+			{
+				foreach (Component component in gameObject.Components())
+					Call(component, "OnApplicationQuit");
+			}
+		}
+
 		/// <summary>Forgets every object, pending Invoke, registered resource and input: a new start.</summary>
 		public static void Reset()
 		{
@@ -149,6 +176,7 @@ namespace UnityEngine
 			Input.touches = new Touch[0];
 			Input.buttonDown = -1;
 			Application.platform = RuntimePlatform.WindowsWebPlayer;
+			Application.page = null;
 			AudioSource.lastPlayed = null;
 		}
 
@@ -227,8 +255,14 @@ namespace UnityEngine
 		public static RuntimePlatform platform;
 		public static int loadedLevel;
 
+		/// <summary>The page that hosts the game, set by the host; with none a call goes nowhere.</summary>
+		public static HostingPage page;
+
+		/// <summary>Hands the call to the page's method of that name.</summary>
 		public static void ExternalCall(string functionName, params object[] args)
 		{
+			if (page != null)
+				Engine.Call(page, functionName, args);
 		}
 	}
 

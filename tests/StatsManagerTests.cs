@@ -16,10 +16,11 @@ public static class Game
 		return Scene.BuildUI();
 	}
 
-	/// <summary>A new start up to the first frame, which draws the counters.</summary>
-	public static StatsManager Start()
+	/// <summary>A new start, served by the given hosting page, up to the first frame, which draws the counters.</summary>
+	public static StatsManager Start(HostingPage page = null)
 	{
 		BuildUI();
+		Application.page = page;
 		StatsManager stats = StatsManager.Instance;
 		Engine.Frame(0);
 		return stats;
