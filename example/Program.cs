@@ -30,6 +30,20 @@ Console.WriteLine("after playing: crumbles " + stats.crumblesText.text + ", scor
 Console.WriteLine("life icons shown: " + stats.lifeButtons.Count(life => life.gameObject.activeSelf) + " of 4, score particles playing: " + stats.ScoreParticles.isPlaying);
 Console.WriteLine("beep played: " + AudioSource.lastPlayed?.name + ", key lock 0 solved: " + stats.SolvedKeyLocksListContains(0) + ", key in hand: " + stats.currentKeyObject);
 
+// The roach under the touch controls: the stick pushed right past its limit, the attack button held.
+UserInput controls = Scene.LayRoach();
+Engine.Frame(0.1f);
+Input.touches = new[] { Scene.Touch(0, 150, 150, TouchPhase.Began), Scene.Touch(1, 640, 180, TouchPhase.Began) };
+Engine.Frame(0.1f);
+for (int frame = 0; frame < 10; frame++)
+{
+	Input.touches = new[] { Scene.Touch(0, 250, 160, TouchPhase.Moved), Scene.Touch(1, 640, 180, TouchPhase.Stationary) };
+	Engine.Frame(0.1f);
+}
+Console.WriteLine("roach: direction " + controls.direction.ToString("0.0") + ", rotation speed " + Roach.rotationSpeed.ToString("0.00") + ", speed " + Roach.currentSpeed.ToString("0.00") + ", attack " + controls.attack);
+foreach (var drawn in GUI.drawn)
+	Console.WriteLine("drawn: " + drawn.image.name + " at " + drawn.position.x + "," + drawn.position.y + " size " + drawn.position.width + "x" + drawn.position.height);
+
 /// <summary>What the UI prefab and the level hold, built as the engine would load them.</summary>
 public static class Scene
 {
@@ -60,6 +74,23 @@ public static class Scene
 		GameObject widget = new GameObject(name);
 		parent.children.Add(widget);
 		return widget.AddComponent<T>();
+	}
+
+	/// <summary>Lays the roach with its touch controls, blank textures for the stick and the buttons.</summary>
+	public static UserInput LayRoach()
+	{
+		GameObject roach = new GameObject("Roach");
+		roach.AddComponent<Roach>();
+		UserInput controls = roach.AddComponent<UserInput>();
+		controls.arrowButton = new Texture { name = "Arrow Button", width = 80, height = 80 };
+		controls.acctionButton = new Texture { name = "Action Button", width = 80, height = 80 };
+		UnityEngine.Object.Instantiate(roach);
+		return controls;
+	}
+
+	public static Touch Touch(int fingerId, float x, float y, TouchPhase phase)
+	{
+		return new Touch { fingerId = fingerId, position = new Vector2(x, y), phase = phase };
 	}
 
 	/// <summary>Lays a key lock for the given key, hit where its screen rectangle holds the pointer.</summary>

@@ -28,6 +28,17 @@ public class UserInput : MonoBehaviour {
 	void Awake(){
 	}
 
+	void Update(){
+		GetTouchAnalogStickInput();
+	}
+
+	void OnGUI(){
+		GUI.DrawTexture( stickBaseRect, arrowButton );
+		GUI.DrawTexture( stickRect, arrowButton );
+		GUI.DrawTexture( jumpButtonRect, acctionButton );
+		GUI.DrawTexture( attackButtonRect, acctionButton );
+	}
+
 	/// <summary>
 	/// Returns a heading in degrees in the range 0 to 360, measured from the z axis towards x; for
 	/// example a pure +x input gives 90.
@@ -109,7 +120,7 @@ public class UserInput : MonoBehaviour {
 		// Each axis ranges from -1 to 1 at full knob deflection; for example a knob 20 pixels
 		// right of the base gives x = 0.5.
 		Vector2 inputDir = new Vector2(-(analogStickBasePosition.x - analogStickPosition.x)/halfButtonSize, -(analogStickBasePosition.y - analogStickPosition.y)/halfButtonSize);
-		direction = this.GetYRotationFromVectors(Vector3.zero, new Vector3(inputDir.x, 0, inputDir.y));		
+		direction = this.GetYRotationFromVectors(new Vector3(inputDir.x, 0, inputDir.y), Vector3.zero);		
 		Roach.rotationSpeed += Time.deltaTime*inputDir.x*0.75f;
 		// The jump button slows the roach and the attack button speeds it up, both per second of
 		// frame time.
