@@ -94,12 +94,11 @@ public static class Scene
 	}
 
 	/// <summary>Lays a key lock for the given key, hit where its screen rectangle holds the pointer.</summary>
-	public static KeyLock LayKeyLock(int keyID, Rect screenRect)
+	public static void LayKeyLock(int keyID, Rect screenRect)
 	{
 		GameObject keyLock = new GameObject("Key Lock " + keyID);
 		keyLock.AddComponent<KeyLock>().keyID = keyID;
 		keyLock.AddComponent<Collider>().screenRect = screenRect;
 		UnityEngine.Object.Instantiate(keyLock);
-		return keyLock.GetComponent<KeyLock>();
 	}
 }

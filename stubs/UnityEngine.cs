@@ -84,7 +84,7 @@ namespace UnityEngine
 				Engine.Call(component, methodName, value);
 		}
 
-		public IEnumerable<Component> Components()
+		internal IEnumerable<Component> Components()
 		{
 			return components.ToArray();
 		}

@@ -54,12 +54,15 @@ public class HostingPageTests
 	}
 
 	[Fact]
-	public void ThePageHearsTheLevelChangesAndTheScore()
+	public void LevelsKeepTheCurrentAndPreviousNamesThatThePageHearsWithTheScore()
 	{
 		HostingPage page = NewPage();
 		StatsManager stats = Game.Start(page);
-		stats.SetPreviousLevelName("Cocina");
+		Assert.Equal("Cocina", stats.CurrentLevelName());
+		stats.SetPreviousLevelName(stats.CurrentLevelName());
 		stats.SetCurrentLevelName("Sala");
+		Assert.Equal("Sala", stats.CurrentLevelName());
+		Assert.Equal("Cocina", stats.PreviousLevelName());
 		Assert.Equal("Cocina", page.previousLevelName);
 		Assert.Equal("Sala", page.currentLevelName);
 

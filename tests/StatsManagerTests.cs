@@ -148,17 +148,6 @@ public class StatsManagerTests
 	}
 
 	[Fact]
-	public void LevelsKeepTheCurrentAndPreviousNames()
-	{
-		StatsManager stats = Game.Start();
-		Assert.Equal("Cocina", stats.CurrentLevelName());
-		stats.SetPreviousLevelName(stats.CurrentLevelName());
-		stats.SetCurrentLevelName("Sala");
-		Assert.Equal("Sala", stats.CurrentLevelName());
-		Assert.Equal("Cocina", stats.PreviousLevelName());
-	}
-
-	[Fact]
 	public void ResetInventoryTakesEverythingAndResetGameProgressRestoresTheDefaults()
 	{
 		StatsManager stats = Game.Start();
