@@ -6,7 +6,8 @@ using System.Linq;
 using UnityEngine;
 
 HostingPage page = Application.page = new HostingPage(args.Length > 0 ? args[0] : "saves", "1", "Player");
-Console.WriteLine("save: " + Path.GetFullPath(page.SaveFile(page.id)) + (File.Exists(page.SaveFile(page.id)) ? ", started from it" : ", none yet: started new"));
+string save = page.SaveFile(page.id);
+Console.WriteLine("save: " + Path.GetFullPath(save) + (File.Exists(save) ? ", started from it" : ", none yet: started new"));
 Scene.BuildUI();
 Scene.LayKeyLock(0, new Rect(300, 200, 100, 100));
 StatsManager stats = StatsManager.Instance;

@@ -141,27 +141,27 @@ namespace UnityEngine
 				Call(call.target, call.method);
 			}
 			GUI.drawn.Clear();
-			foreach (string method in new[] { "Update", "OnGUI" })
-			{
-				foreach (GameObject gameObject in Live())
-				{
-					foreach (Component component in gameObject.Components())
-					{
-						if (gameObject.activeSelf && component is MonoBehaviour)
-							Call(component, method);
-					}
-				}
-			}
+			Broadcast("Update");
+			Broadcast("OnGUI");
 			Input.buttonDown = -1;
 		}
 
 		/// <summary>The player quits: each live behaviour hears it.</summary>
 		public static void Quit()
 		{
+			Broadcast("OnApplicationQuit");
+		}
+
+		/// <summary>Calls the named method on each behaviour of every live, active object.</summary>
+		static void Broadcast(string method)
+		{
 			foreach (GameObject gameObject in Live())
 			{
 				foreach (Component component in gameObject.Components())
-					Call(component, "OnApplicationQuit");
+				{
+					if (gameObject.activeSelf && component is MonoBehaviour)
+						Call(component, method);
+				}
 			}
 		}
 
