@@ -495,7 +495,10 @@ public class StatsManager : MonoBehaviour
 	{
 		// An empty string means nothing was saved, so the default progress is kept.
 		if (saved.Length != 0)
+		{
 			RestoreStateFromString(saved);
+			Invoke("UpdateGUI", 0.0f);
+		}
 	}
 
 	public void SetID(string id)

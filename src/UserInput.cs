@@ -16,7 +16,7 @@ public class UserInput : MonoBehaviour {
 	private	Rect stickRect ;
 	int halfButtonSize = 40;
 	
-	private int analogStickTouchFingerId;	
+	private int analogStickTouchFingerId = -1;	
 	private int jumpButtonFingerId;
 	private int attackButtonFingerId;
 	

@@ -41,6 +41,14 @@ public class HostingPageTests
 		Assert.True(stats.TakenKeyObjectState(3));
 		Assert.True(stats.SolvedKeyLocksListContains(2));
 		Assert.Equal(new[] { true, false }, stats.TakenCrumblesStatesFor("Kitchen"));
+
+		// A page that answers after the first frame has drawn the defaults.
+		string save = File.ReadAllText(page.SaveFile(page.id));
+		stats = Game.Start(NewPage());
+		GameObject.Find("_GameManager").SendMessage("SetSave", save);
+		Engine.Frame(0);
+		Assert.Equal("30/89", stats.crumblesText.text);
+		Assert.Equal("50", stats.scoreText.text);
 	}
 
 	[Fact]

@@ -47,11 +47,13 @@ public class UserInputTests
 		Frame(Scene.Touch(1, 700, 450, TouchPhase.Began));
 		Assert.False(controls.attack || controls.jump);
 
-		Frame(Scene.Touch(2, 640, 180, TouchPhase.Began));
-		Frame(Scene.Touch(2, 640, 180, TouchPhase.Stationary));
+		// The session's first finger, 0, held on a button and moved does not drag the stick.
+		Frame(Scene.Touch(0, 640, 180, TouchPhase.Began));
+		Frame(Scene.Touch(0, 640, 180, TouchPhase.Moved));
 		Assert.True(controls.attack);
 		Assert.Equal(0.2f, Roach.currentSpeed, 3);
-		Frame(Scene.Touch(2, 640, 180, TouchPhase.Ended));
+		Assert.Equal(0, Roach.rotationSpeed);
+		Frame(Scene.Touch(0, 640, 180, TouchPhase.Ended));
 		Assert.False(controls.attack);
 		Assert.Equal(0.2f, Roach.currentSpeed, 3);
 
