@@ -34,35 +34,28 @@ public class StatsManager : MonoBehaviour
 	private string UTF8ByteArrayToString(byte[] characters) 
 	{
 		UTF8Encoding encoding  = new UTF8Encoding();
-		
-		string constructedString = encoding.GetString(characters);
-		return (constructedString);
+		return encoding.GetString(characters);
 	}
 	
 	private byte[] StringToUTF8ByteArray(string pXmlString) 
 	{
 		UTF8Encoding encoding = new UTF8Encoding();
-		byte[] byteArray = encoding.GetBytes(pXmlString);
-		return byteArray;
+		return encoding.GetBytes(pXmlString);
 	}
 	
 	private  string  SerializeObject(object pObject) 
 	{
-		string XmlizedString = null;
 		MemoryStream memoryStream = new MemoryStream();
 		XmlSerializer xs = new XmlSerializer(typeof(GameProgress));
 		XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
 		xs.Serialize(xmlTextWriter, pObject);
-		memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-		XmlizedString = UTF8ByteArrayToString(((MemoryStream)(memoryStream)).ToArray());
-		return XmlizedString;
+		return UTF8ByteArrayToString(memoryStream.ToArray());
 	}
 	
 	private object DeserializeObject(string pXmlizedString) 
 	{
 		XmlSerializer xs = new XmlSerializer(typeof(GameProgress));
 		MemoryStream memoryStream = new MemoryStream(StringToUTF8ByteArray(pXmlizedString));
-		XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
 		return xs.Deserialize(memoryStream);
 	}
 
