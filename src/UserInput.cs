@@ -46,9 +46,9 @@ public class UserInput : MonoBehaviour {
 	float GetYRotationFromVectors( Vector3 v1, Vector3 v2 )
 	{
 		float xDiff = v1.x - v2.x;
-		float yDiff = v1.z - v2.z;
-		float hipotenusa = Mathf.Atan2(xDiff, yDiff);		
-		float angle = (hipotenusa/Mathf.PI) * 180;
+		float zDiff = v1.z - v2.z;
+		float radians = Mathf.Atan2(xDiff, zDiff);		
+		float angle = (radians/Mathf.PI) * 180;
 		if (angle < 0) angle += 360;		
 		return angle;
 	}
